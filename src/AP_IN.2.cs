@@ -188,8 +188,8 @@ namespace Lib1
 					DataRow dataRow = this.Table.Rows.Find(new object[]
 					{
 						"AP-PR",
-						RuntimeHelpers.GetObjectValue(r.Cells["Num"].Value),
-						RuntimeHelpers.GetObjectValue(r.Cells["Line"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order_Line"].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[0].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[3].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[5].Value)
@@ -214,8 +214,8 @@ namespace Lib1
 					return this.Table.Rows.Find(new object[]
 					{
 						"AP-PO",
-						RuntimeHelpers.GetObjectValue(r.Cells["Num"].Value),
-						RuntimeHelpers.GetObjectValue(r.Cells["Line"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order_Line"].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[0].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[3].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[5].Value)
@@ -229,8 +229,8 @@ namespace Lib1
 					DataRow dataRow = this.Table.Rows.Find(new object[]
 					{
 						"AP-PO",
-						RuntimeHelpers.GetObjectValue(r.Cells["Num"].Value),
-						RuntimeHelpers.GetObjectValue(r.Cells["Line"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order_Line"].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[0].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[3].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[5].Value)
@@ -256,8 +256,8 @@ namespace Lib1
 					DataRow dataRow = this.Table.Rows.Find(new object[]
 					{
 						"AP-PO",
-						RuntimeHelpers.GetObjectValue(r.Cells["Num"].Value),
-						RuntimeHelpers.GetObjectValue(r.Cells["Line"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order_Line"].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[0].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[3].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[5].Value)
@@ -282,7 +282,7 @@ namespace Lib1
 					bool flag = !r.IsNewRow;
 					return flag & this.Table.Rows.Find(new object[]
 					{
-						RuntimeHelpers.GetObjectValue(r.Cells["Line"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order_Line"].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[0].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[3].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[5].Value)
@@ -296,7 +296,7 @@ namespace Lib1
 					// order checks.
 					DataRow dataRow = this.Table.Rows.Find(new object[]
 					{
-						RuntimeHelpers.GetObjectValue(r.Cells["Line"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order_Line"].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[0].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[3].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[5].Value)
@@ -321,7 +321,7 @@ namespace Lib1
 				{
 					DataRow dataRow = this.Table.Rows.Find(new object[]
 					{
-						RuntimeHelpers.GetObjectValue(r.Cells["Line"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order_Line"].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[0].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[3].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[5].Value)
@@ -436,8 +436,8 @@ namespace Lib1
 					return this.Table.Rows.Find(new object[]
 					{
 						"AP-PR",
-						RuntimeHelpers.GetObjectValue(r.Cells["Num"].Value),
-						RuntimeHelpers.GetObjectValue(r.Cells["Line"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order"].Value),
+						RuntimeHelpers.GetObjectValue(r.Cells["Order_Line"].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[0].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[3].Value),
 						RuntimeHelpers.GetObjectValue(r.Cells[5].Value)

@@ -76,11 +76,11 @@ namespace Lib1
                     {
                         // Permission - start
                         // Get Items from Item Master
-                        var _Item_ = DGV.Rows.Cast<DataGridViewRow>().Where(x => !CustomModule.EnableServices || CustomModule.NullCheckString(x.Cells["Services"].Value, "") == "").Select(row => CustomModule.NullCheckString(row.Cells["Item"].Value, "")).ToArray();
+                        var _Item_ = DGV.Rows.Cast<DataGridViewRow>().Where(x => !CustomModule.EnableServices || CustomModule.NullCheckString(x.Cells["Services"].Value, "") == "").Select(row => CustomModule.NullCheckString(row.Cells["Item Id"].Value, "")).ToArray();
                         DataTable _DT_Item = CustomModule.GetTable("ame_mt_ite", "var_id, COALESCE(tin_lot, 0) AS `tin_lot`", null, new object[] { "tin_inactive", "=", 0, "AND", "var_id", "IN", _Item_ });
                         _DT_Item.PrimaryKey = new[] { _DT_Item.Columns[0] };
 
-                        DataGridViewCell invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => (!CustomModule.EnableServices || CustomModule.NullCheckString(x.Cells["Services"].Value, "") == "") && _DT_Item.Rows.Find(CustomModule.NullCheckString(x.Cells["Item"].Value, "")) == null).Select(X => X.Cells["Item"]).FirstOrDefault();
+                        DataGridViewCell invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => (!CustomModule.EnableServices || CustomModule.NullCheckString(x.Cells["Services"].Value, "") == "") && _DT_Item.Rows.Find(CustomModule.NullCheckString(x.Cells["Item Id"].Value, "")) == null).Select(X => X.Cells["Item Id"]).FirstOrDefault();
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
                             // {0} does not exist.
@@ -97,7 +97,7 @@ namespace Lib1
                             // Lot is required only for items flagged tin_lot = 1. Find cannot
                             // return null here because the item check above has already rejected
                             // unknown items.
-                            invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => (!CustomModule.EnableServices || CustomModule.NullCheckString(x.Cells["Services"].Value, "") == "") && Convert.ToInt32(CustomModule.NullCheck(_DT_Item.Rows.Find(CustomModule.NullCheckString(x.Cells["Item"].Value, ""))["tin_lot"], 0)) == 1 && CustomModule.NullCheckString(x.Cells["Lot"].Value, "") == "").Select(X => X.Cells["Item"]).FirstOrDefault();
+                            invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => (!CustomModule.EnableServices || CustomModule.NullCheckString(x.Cells["Services"].Value, "") == "") && Convert.ToInt32(CustomModule.NullCheck(_DT_Item.Rows.Find(CustomModule.NullCheckString(x.Cells["Item Id"].Value, ""))["tin_lot"], 0)) == 1 && CustomModule.NullCheckString(x.Cells["Lot"].Value, "") == "").Select(X => X.Cells["Item Id"]).FirstOrDefault();
                             if (!object.ReferenceEquals(invalidCell, null))
                             {
                                 // {0} does not exist.
@@ -114,7 +114,7 @@ namespace Lib1
                         var _DT_Location_ = CustomModule.GetTable("ame_mt_loc", "var_id", null, new object[] { "tin_inactive", "=", 0 });
                         _DT_Location_.PrimaryKey = new[] { _DT_Location_.Columns[0] };
 
-                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => (!CustomModule.EnableServices || CustomModule.NullCheckString(x.Cells["Services"].Value, "") == "") && _DT_Location_.Rows.Find(CustomModule.NullCheckString(x.Cells["Location"].Value, "")) == null).Select(X => X.Cells["Location"]).FirstOrDefault();
+                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => (!CustomModule.EnableServices || CustomModule.NullCheckString(x.Cells["Services"].Value, "") == "") && _DT_Location_.Rows.Find(CustomModule.NullCheckString(x.Cells["Location Id"].Value, "")) == null).Select(X => X.Cells["Location Id"]).FirstOrDefault();
                         // Location Permission
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
@@ -131,7 +131,7 @@ namespace Lib1
                         DataTable _DT_Class_ = CustomModule.GetTable("ame_mt_cla", "var_id", null, new object[] { "tin_inactive", "=", 0 });
                         _DT_Class_.PrimaryKey = new[] { _DT_Class_.Columns[0] };
 
-                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Class"].Value, "") != "" && _DT_Class_.Rows.Find(CustomModule.NullCheckString(x.Cells["Class"].Value, "")) == null).Select(X => X.Cells["Class"]).FirstOrDefault();
+                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Class Id"].Value, "") != "" && _DT_Class_.Rows.Find(CustomModule.NullCheckString(x.Cells["Class Id"].Value, "")) == null).Select(X => X.Cells["Class Id"]).FirstOrDefault();
                         // Class Permission
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
@@ -156,7 +156,7 @@ namespace Lib1
                         _DT_Item_UOM.PrimaryKey = new[] { _DT_Item_UOM.Columns[0], _DT_Item_UOM.Columns[1] };
                         // Each UOM must be defined for that item, so the lookup uses the item and
                         // UOM pair as the key.
-                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["UOM"].Value, "") != "" && _DT_Item_UOM.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Item"].Value, ""), CustomModule.NullCheckString(x.Cells["UOM"].Value, "") }) == null).Select(X => X.Cells["UOM"]).FirstOrDefault();
+                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Uom Id"].Value, "") != "" && _DT_Item_UOM.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Item Id"].Value, ""), CustomModule.NullCheckString(x.Cells["Uom Id"].Value, "") }) == null).Select(X => X.Cells["Uom Id"]).FirstOrDefault();
                         // UOM Permission
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
@@ -168,16 +168,16 @@ namespace Lib1
 
                         // UOM - end
 
-                        var _DT_RW = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Item"].Value, "") != "").ToList();
+                        var _DT_RW = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Item Id"].Value, "") != "").ToList();
 
                         Func<DataTable, DataGridViewRow, bool> orderExists = (table, x) => table.AsEnumerable().Any(s => CustomModule.NullCheckString(s["var_id"], "") == CustomModule.NullCheckString(x.Cells["Order"].Value, ""));
                         // All five values are compared as strings, so a numeric line and its text
                         // form match.
                         Func<DataTable, DataGridViewRow, bool> lineExists = (table, x) => table.AsEnumerable().Any(s => CustomModule.NullCheckString(s["var_id"], "") == CustomModule.NullCheckString(x.Cells["Order"].Value, "")
                             && CustomModule.NullCheckString(s["int_poline"], "") == CustomModule.NullCheckString(x.Cells["Order_Line"].Value, "")
-                            && CustomModule.NullCheckString(s["var_itemid"], "") == CustomModule.NullCheckString(x.Cells["Item"].Value, "")
-                            && CustomModule.NullCheckString(s["var_locid"], "") == CustomModule.NullCheckString(x.Cells["Location"].Value, "")
-                            && CustomModule.NullCheckString(s["var_uomid"], "") == CustomModule.NullCheckString(x.Cells["UOM"].Value, ""));
+                            && CustomModule.NullCheckString(s["var_itemid"], "") == CustomModule.NullCheckString(x.Cells["Item Id"].Value, "")
+                            && CustomModule.NullCheckString(s["var_locid"], "") == CustomModule.NullCheckString(x.Cells["Location Id"].Value, "")
+                            && CustomModule.NullCheckString(s["var_uomid"], "") == CustomModule.NullCheckString(x.Cells["Uom Id"].Value, ""));
 
                         // PO In Permission - start
                         if (_DT_RW.Count > 0)
@@ -206,7 +206,7 @@ namespace Lib1
 
                                 // Then the order line, item, location and UOM must all match one
                                 // row of the same set.
-                                invalidCell = pendingRows.Where(x => !lineExists(_DT_Supply, x)).Select(row => row.Cells["Item"]).FirstOrDefault();
+                                invalidCell = pendingRows.Where(x => !lineExists(_DT_Supply, x)).Select(row => row.Cells["Item Id"]).FirstOrDefault();
                                 // Permission
                                 if (!object.ReferenceEquals(invalidCell, null))
                                 {
@@ -228,7 +228,7 @@ namespace Lib1
                                     return true;
                                 }
 
-                                invalidCell = reportedRows.Where(x => !lineExists(_DT_Supply, x)).Select(row => row.Cells["Item"]).FirstOrDefault();
+                                invalidCell = reportedRows.Where(x => !lineExists(_DT_Supply, x)).Select(row => row.Cells["Item Id"]).FirstOrDefault();
                                 // Permission
                                 if (!object.ReferenceEquals(invalidCell, null))
                                 {
@@ -248,7 +248,7 @@ namespace Lib1
                         {
                             // The saved detail is found by order line, item, location and UOM. A
                             // row with no saved match is not limited here.
-                            DataRow saved = _DT_PO_InDet.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Order_Line"].Value, ""), CustomModule.NullCheckString(x.Cells["Item"].Value, ""), CustomModule.NullCheckString(x.Cells["Location"].Value, ""), CustomModule.NullCheckString(x.Cells["UOM"].Value, "") });
+                            DataRow saved = _DT_PO_InDet.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Order_Line"].Value, ""), CustomModule.NullCheckString(x.Cells["Item Id"].Value, ""), CustomModule.NullCheckString(x.Cells["Location Id"].Value, ""), CustomModule.NullCheckString(x.Cells["Uom Id"].Value, "") });
                             // The quantity may not go above the saved order quantity, e.g. 12
                             // against a saved 10 is rejected.
                             return saved != null && CustomModule.SysCurNum(x.Cells["Quantity"].Value) > CustomModule.SysCurNum(saved["dou_orderqty"]);
@@ -262,7 +262,7 @@ namespace Lib1
 
                         invalidCell = orderRows.Where(x =>
                         {
-                            DataRow saved = _DT_PO_InDet.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Order_Line"].Value, ""), CustomModule.NullCheckString(x.Cells["Item"].Value, ""), CustomModule.NullCheckString(x.Cells["Location"].Value, ""), CustomModule.NullCheckString(x.Cells["UOM"].Value, "") });
+                            DataRow saved = _DT_PO_InDet.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Order_Line"].Value, ""), CustomModule.NullCheckString(x.Cells["Item Id"].Value, ""), CustomModule.NullCheckString(x.Cells["Location Id"].Value, ""), CustomModule.NullCheckString(x.Cells["Uom Id"].Value, "") });
                             // The same rule applies to free quantity. The focus still goes to the
                             // Quantity cell.
                             return saved != null && CustomModule.SysCurNum(x.Cells["FOC_Quantity"].Value) > CustomModule.SysCurNum(saved["dou_orderfoc"]);
@@ -281,7 +281,7 @@ namespace Lib1
                         DataTable _DT_Job = CustomModule.GetTable("ame_jc_job T1", "T1.var_id", null, new[] { "T1.var_status", "<>", "Deleted" });
                         _DT_Job.PrimaryKey = new[] { _DT_Job.Columns[0] };
 
-                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Job"].Value, "") != "" && !(_DT_Job.Rows.Find(CustomModule.NullCheckString(x.Cells["Job"].Value, "")) != null)).Select(X => X.Cells["Job"]).FirstOrDefault();
+                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Job No."].Value, "") != "" && !(_DT_Job.Rows.Find(CustomModule.NullCheckString(x.Cells["Job No."].Value, "")) != null)).Select(X => X.Cells["Job No."]).FirstOrDefault();
                         // Job Permission
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
@@ -302,7 +302,7 @@ namespace Lib1
 
                         // The plan line is checked only when both a job and a plan line are filled
                         // in.
-                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Job"].Value, "") != "" && CustomModule.NullCheckString(x.Cells["Plan_Line"].Value, "") != "" && !(_DT_Job_Plan_Line.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Job"].Value, ""), CustomModule.NullCheckString(x.Cells["Task"].Value, ""), CustomModule.NullCheckString(x.Cells["Plan_Line"].Value, "") }) != null)).Select(X => X.Cells["Plan_Line"]).FirstOrDefault();
+                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Job No."].Value, "") != "" && CustomModule.NullCheckString(x.Cells["Job Planning Line No."].Value, "") != "" && !(_DT_Job_Plan_Line.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Job No."].Value, ""), CustomModule.NullCheckString(x.Cells["Job Task No."].Value, ""), CustomModule.NullCheckString(x.Cells["Job Planning Line No."].Value, "") }) != null)).Select(X => X.Cells["Job Planning Line No."]).FirstOrDefault();
                         // Job Planning Line Permission
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
@@ -315,14 +315,14 @@ namespace Lib1
                         // Job Planning Line - End
 
                         Ds1.Tables[0].Rows.Clear();
-                        DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Item"].Value, "") != "").ToList().ForEach((r) =>
+                        DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Item Id"].Value, "") != "").ToList().ForEach((r) =>
                         {
                             DataRow dr = Ds1.Tables[0].NewRow();
                             dr["int_line"] = Convert.ToInt32(r.Cells["Line_No"].Value);
-                            dr["var_itemid"] = CustomModule.NullCheckString(r.Cells["Item"].Value, "");
-                            dr["var_locid"] = CustomModule.NullCheckString(r.Cells["Location"].Value, "");
+                            dr["var_itemid"] = CustomModule.NullCheckString(r.Cells["Item Id"].Value, "");
+                            dr["var_locid"] = CustomModule.NullCheckString(r.Cells["Location Id"].Value, "");
                             dr["var_lotnum"] = CustomModule.NullCheckString(r.Cells["Lot"].Value, "");
-                            dr["var_uomid"] = CustomModule.NullCheckString(r.Cells["UOM"].Value, "");
+                            dr["var_uomid"] = CustomModule.NullCheckString(r.Cells["Uom Id"].Value, "");
                             // Staged stock quantity is paid plus free quantity, e.g. 10 + 2 gives
                             // 12 units moved.
                             dr["dou_qty"] = Convert.ToDecimal(r.Cells["Quantity"].Value) + Convert.ToDecimal(r.Cells["FOC_Quantity"].Value);
@@ -361,7 +361,7 @@ namespace Lib1
                                 BatchNo = Convert.ToInt32(dt.AsEnumerable().ElementAtOrDefault(0)[0]);
 
                             Ds.Tables[1].Rows.Clear();
-                            DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Item"].Value, "") != "").ToList().ForEach((r) =>
+                            DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Item Id"].Value, "") != "").ToList().ForEach((r) =>
                             {
                                 DataRow dr = Ds.Tables[1].NewRow();
                                 int PoBatchNO = 0;
@@ -378,21 +378,21 @@ namespace Lib1
                                 // stored in number form. An empty cell becomes 0.
                                 r.Cells["Order_Line"].Value = Convert.ToInt32(r.Cells["Order_Line"].Value);
                                 r.Cells["Job_Line"].Value = Convert.ToInt32(r.Cells["Job_Line"].Value);
-                                r.Cells["Plan_Line"].Value = Convert.ToInt32(r.Cells["Plan_Line"].Value);
+                                r.Cells["Job Planning Line No."].Value = Convert.ToInt32(r.Cells["Job Planning Line No."].Value);
                                 dr["var_docunum"] = T_ID.Text.Trim();
-                                dr["var_itemid"] = CustomModule.NullCheckString(r.Cells["Item"].Value, "");
-                                dr["var_locid"] = CustomModule.NullCheckString(r.Cells["Location"].Value, "");
+                                dr["var_itemid"] = CustomModule.NullCheckString(r.Cells["Item Id"].Value, "");
+                                dr["var_locid"] = CustomModule.NullCheckString(r.Cells["Location Id"].Value, "");
                                 dr["var_lotnum"] = CustomModule.NullCheckString(r.Cells["Lot"].Value, "");
                                 dr["dou_qty"] = Convert.ToDecimal(r.Cells["Quantity"].Value) + Convert.ToDecimal(r.Cells["FOC_Quantity"].Value);
                                 dr["dte_trnsdate"] = Convert.ToDateTime(T_DOCDATE.Value).Date;
-                                dr["var_uomid"] = CustomModule.NullCheckString(r.Cells["UOM"].Value, "");
+                                dr["var_uomid"] = CustomModule.NullCheckString(r.Cells["Uom Id"].Value, "");
                                 // Stores the account name, not its id, and an empty string when
                                 // the account is not found.
-                                dr["var_actnum"] = CustomModule.NullCheckString(CustomModule.GetTable("ame_mt_acc T1", "T1.var_name", null, new object[] { "T1.var_id", "=", CustomModule.NullCheckString(r.Cells["Account"].Value, "") }).AsEnumerable().Select(X => X[0]).FirstOrDefault(), "");
-                                dr["var_jobnum"] = CustomModule.NullCheckString(r.Cells["Job"].Value, "");
-                                dr["var_tasknum"] = CustomModule.NullCheckString(r.Cells["Task"].Value, "");
-                                dr["var_plansrl"] = CustomModule.NullCheckString(r.Cells["Plan_Line"].Value, "");
-                                dr["var_classid"] = CustomModule.NullCheckString(r.Cells["Class"].Value, "");
+                                dr["var_actnum"] = CustomModule.NullCheckString(CustomModule.GetTable("ame_mt_acc T1", "T1.var_name", null, new object[] { "T1.var_id", "=", CustomModule.NullCheckString(r.Cells["Account Id"].Value, "") }).AsEnumerable().Select(X => X[0]).FirstOrDefault(), "");
+                                dr["var_jobnum"] = CustomModule.NullCheckString(r.Cells["Job No."].Value, "");
+                                dr["var_tasknum"] = CustomModule.NullCheckString(r.Cells["Job Task No."].Value, "");
+                                dr["var_plansrl"] = CustomModule.NullCheckString(r.Cells["Job Planning Line No."].Value, "");
+                                dr["var_classid"] = CustomModule.NullCheckString(r.Cells["Class Id"].Value, "");
                                 // Employee, vendor and currency come from the saved header, not
                                 // from the form fields.
                                 dr["var_empid"] = CustomModule.NullCheckString(CustomModule.GetTable("ame_ap_in", "var_empid", null, new object[] { "var_id", "=", T_ID.Text.Trim() }).AsEnumerable().Select(X => X[0]).FirstOrDefault(), "");
@@ -436,7 +436,7 @@ namespace Lib1
                     {
                         var _DT_Account_ = CustomModule.GetTable("ame_mt_acc", "var_id", null, new object[] { "tin_inactive", "=", 0 });
                         _DT_Account_.PrimaryKey = new[] { _DT_Account_.Columns[0] };
-                        DataGridViewCell invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Account"].Value, "").Length > 0 && !(_DT_Account_.Rows.Find(CustomModule.NullCheckString(x.Cells["Account"].Value, "")) != null)).Select(X => X.Cells["Account"]).FirstOrDefault();
+                        DataGridViewCell invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Account Id"].Value, "").Length > 0 && !(_DT_Account_.Rows.Find(CustomModule.NullCheckString(x.Cells["Account Id"].Value, "")) != null)).Select(X => X.Cells["Account Id"]).FirstOrDefault();
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
                             // {0} does not exist.
@@ -449,7 +449,7 @@ namespace Lib1
 
                         var _DT_Class_ = CustomModule.GetTable("ame_mt_cla", "var_id", null, new object[] { "tin_inactive", "=", 0 });
                         _DT_Class_.PrimaryKey = new[] { _DT_Class_.Columns[0] };
-                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Class"].Value, "").Length > 0 && !(_DT_Class_.Rows.Find(CustomModule.NullCheckString(x.Cells["Class"].Value, "")) != null)).Select(X => X.Cells["Class"]).FirstOrDefault();
+                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Class Id"].Value, "").Length > 0 && !(_DT_Class_.Rows.Find(CustomModule.NullCheckString(x.Cells["Class Id"].Value, "")) != null)).Select(X => X.Cells["Class Id"]).FirstOrDefault();
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
                             if (CustomModule.SysClass(CustomModule.NullOK(invalidCell.Value)))
@@ -462,12 +462,12 @@ namespace Lib1
                         }
 
                         // Disallow multi currency
-                        var accountIds = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Account"].Value, "") != "").Select(row => CustomModule.NullCheckString(row.Cells["Account"].Value, "").Replace("'", "''")).ToList();
+                        var accountIds = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Account Id"].Value, "") != "").Select(row => CustomModule.NullCheckString(row.Cells["Account Id"].Value, "").Replace("'", "''")).ToList();
                         // Account ids are quoted the same way as the order list above.
                         if (CustomModule.MyDisallowMultiCurrency(CustomModule.Enum_People.Account, T_CUR.Text.Trim(), "'" + string.Join("','", accountIds) + "'"))
                             return true;
                         // A line posted to a job must carry an account.
-                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Job"].Value, "") != "" && CustomModule.NullCheckString(x.Cells["Account"].Value, "") == "").Select(X => X.Cells["Account"]).FirstOrDefault();
+                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Job No."].Value, "") != "" && CustomModule.NullCheckString(x.Cells["Account Id"].Value, "") == "").Select(X => X.Cells["Account Id"]).FirstOrDefault();
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
                             // Please check all job postings have an account number
@@ -480,7 +480,7 @@ namespace Lib1
                         var _DT_Job = CustomModule.GetTable("ame_jc_job T1", "T1.var_id", null, new[] { "T1.var_status", "<>", "Deleted" });
                         _DT_Job.PrimaryKey = new[] { _DT_Job.Columns[0] };
 
-                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Job"].Value, "") != "" && !(_DT_Job.Rows.Find(CustomModule.NullCheckString(x.Cells["Job"].Value, "")) != null)).Select(X => X.Cells["Job"]).FirstOrDefault();
+                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => CustomModule.NullCheckString(x.Cells["Job No."].Value, "") != "" && !(_DT_Job.Rows.Find(CustomModule.NullCheckString(x.Cells["Job No."].Value, "")) != null)).Select(X => X.Cells["Job No."]).FirstOrDefault();
                         // Job Permission
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
@@ -498,7 +498,7 @@ namespace Lib1
 
                         // Here a filled job or task with a plan line triggers the check, and only
                         // Account or Text plan lines count.
-                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => (CustomModule.NullCheckString(x.Cells["Job"].Value, "") != "" || CustomModule.NullCheckString(x.Cells["Task"].Value, "") != "") && CustomModule.NullCheckString(x.Cells["Plan_Line"].Value, "") != "" && !(_DT_Job_Plan_Line.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Job"].Value, ""), CustomModule.NullCheckString(x.Cells["Task"].Value, ""), CustomModule.NullCheckString(x.Cells["Plan_Line"].Value, "") }) != null)).Select(X => X.Cells["Plan_Line"]).FirstOrDefault();
+                        invalidCell = DGV.Rows.Cast<DataGridViewRow>().Where(x => (CustomModule.NullCheckString(x.Cells["Job No."].Value, "") != "" || CustomModule.NullCheckString(x.Cells["Job Task No."].Value, "") != "") && CustomModule.NullCheckString(x.Cells["Job Planning Line No."].Value, "") != "" && !(_DT_Job_Plan_Line.Rows.Find(new object[] { CustomModule.NullCheckString(x.Cells["Job No."].Value, ""), CustomModule.NullCheckString(x.Cells["Job Task No."].Value, ""), CustomModule.NullCheckString(x.Cells["Job Planning Line No."].Value, "") }) != null)).Select(X => X.Cells["Job Planning Line No."]).FirstOrDefault();
                         // Job Planning Line Permission
                         if (!object.ReferenceEquals(invalidCell, null))
                         {
