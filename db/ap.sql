@@ -117,7 +117,7 @@ CREATE PROCEDURE AME_PRO_DIALOG_SL_IC_BATCH(P1 VARCHAR(50), P2 VARCHAR(50))
 BEGIN
   SELECT int_batchno AS `Batch No`, var_locid AS `Location Id`, SUM(dou_qty) AS `QOH` FROM ame_ic_stock
   WHERE var_itemid = P2 GROUP BY int_batchno, var_locid HAVING SUM(dou_qty) > 0
-  ORDER BY CAST(int_batchno AS CHAR) = COALESCE(P1, '') DESC, int_batchno DESC;
+  ORDER BY CAST(int_batchno AS CHAR) = COALESCE(P1, '') DESC, int_batchno DESC, var_locid;
 END //
 
 CREATE PROCEDURE AME_PRO_DIALOG_JC_JOB(P1 VARCHAR(50))

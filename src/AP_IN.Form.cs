@@ -59,6 +59,7 @@ namespace Lib1
                     Calculate_Detail(e.ColumnIndex, e.RowIndex);
             };
             DGV.EditingControlShowing += DGV_EditingControlShowing;
+            BTN_GRID.Click += MyNewLine;
             BTN_GRID.Click += BTN_GRID_Click;
         }
 
@@ -94,8 +95,20 @@ namespace Lib1
             if (e.KeyCode != Keys.F2)
                 return;
             e.Handled = true;
+            var l_cell = DGV.CurrentCell;
             DGV.EndEdit();
+            DGV.CurrentCell = DGV.Rows[l_cell.RowIndex].Cells[l_cell.ColumnIndex];
+            MyNewLine(BTN_GRID, EventArgs.Empty);
             BTN_GRID_Click(BTN_GRID, EventArgs.Empty);
+        }
+
+        // A lookup on the grid's new row first makes that row a line, so the values it fills stay.
+        private void MyNewLine(object sender, EventArgs e)
+        {
+            if (DGV.CurrentCell == null || !DGV.CurrentCell.OwningRow.IsNewRow)
+                return;
+            int l_col = DGV.CurrentCell.ColumnIndex;
+            DGV.CurrentCell = DGV.Rows[DGV.Rows.Add()].Cells[l_col];
         }
     }
 }
