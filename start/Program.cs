@@ -36,7 +36,10 @@ namespace Start
                 string[] l_part = l_action.Split(':');
                 l_menu.Items.Add(l_part[0], null, (s, e) =>
                 {
+                    // The lines go to the check without the grid's new row, as they are saved.
+                    l_form.DGV.AllowUserToAddRows = false;
                     bool l_refused = l_form.Permission_Save(l_form.C_TYPE.Text.Trim(), l_part[1]);
+                    l_form.DGV.AllowUserToAddRows = true;
                     MessageBox.Show(l_part[0] + (l_refused ? ": the checks refused the invoice." : ": all checks passed."), l_form.Text);
                 });
             }

@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Lib1.Tests")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+d7c91e5e5bc718ffa015e796a6c3b25142a88022")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+cd40f33136e3f629ef3aa0c6b0ca1a215cad6fc1")]
 [assembly: System.Reflection.AssemblyProductAttribute("Lib1.Tests")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Lib1.Tests")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
