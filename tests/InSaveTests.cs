@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using CustomClass;
@@ -140,12 +141,74 @@ namespace Lib1.Tests
             Assert.True(Check(PI, l_return, "SAVE", Modal.Reply(DialogResult.No)).Item1);
 
             // IN-T7 received 10 IT-B at STORE, of which 8 are sold: a repost of 10 leaves 2, a delete post -8.
-            CustomModule.InsertTable("ame_ic_stock", new object[] { "var_doctype", "AP-IN", "var_docid", "IN-T7", "var_itemid", "IT-B", "var_locid", "STORE", "var_uomid", "CAN", "dou_qty", 10 });
-            CustomModule.InsertTable("ame_ic_stock", new object[] { "var_doctype", "SALE", "var_docid", "SO-T7", "var_itemid", "IT-B", "var_locid", "STORE", "var_uomid", "CAN", "dou_qty", -8 });
+            CustomModule.InsertTable("ame_ic_stock", new object[] { "var_doctype", "AP-IN", "var_docid", "IN-T7", "var_itemid", "IT-B", "var_locid", "STORE", "var_uomid", "CAN", "var_lotnum", "", "dou_qty", 10 });
+            CustomModule.InsertTable("ame_ic_stock", new object[] { "var_doctype", "SALE", "var_docid", "SO-T7", "var_itemid", "IT-B", "var_locid", "STORE", "var_uomid", "CAN", "var_lotnum", "", "dou_qty", -8 });
             Action<AP_IN> l_received = f => { f.T_ID.Text = "IN-T7"; Line(f, ("Item Id", "IT-B"), ("Location Id", "STORE"), ("Uom Id", "CAN"), ("Quantity", 10), ("FOC_Quantity", 0), ("Line_Amount_LC", 120)); };
             Assert.Equal((false, ""), Check(PI, l_received, "REPOST").Item1_2());
             Assert.Equal((true, "The stock goes below zero:\r\nIT-B at STORE: -8 CAN\r\n"), Check(PI, l_received, "DELETEPOST").Item1_2());
             Assert.Equal(0, CustomModule.GetTable("ame_sys_tem_ap_in", "int_id").Rows.Count);
+        }
+    
+        private static DataTable Keyed(DataTable table, int keys)
+        {
+            table.PrimaryKey = table.Columns.Cast<DataColumn>().Take(keys).ToArray();
+            return table;
+        }
+
+        [Fact]
+        public void Row_lookup_checks_read_the_invoice_grid_by_its_indices()
+        {
+            using (var l_form = Invoice(id: "IN-001"))
+            {
+                Line(l_form, ("Order", "PR-001"), ("Order_Line", "1"), ("Quantity", 9), ("FOC_Quantity", 3), ("Amount", 22.5), ("Job No.", "J001"), ("Job Task No.", "10"), ("Job Planning Line No.", "1"));
+                Line(l_form, ("Item Id", "IT-B"), ("Order", "PO-001"), ("Order_Line", "1"), ("Uom Id", "CAN"), ("Quantity", 10.5), ("FOC_Quantity", 2), ("Job No.", "J001"), ("Job Task No.", "10"), ("Job Planning Line No.", "1"));
+                Line(l_form, ("Item Id", "IT-L"), ("Location Id", "NOWHERE"), ("Class Id", "XX"), ("Uom Id", "PCS"), ("Job No.", "J009"), ("Lot", 0));
+                var l_rows = l_form.DGV.Rows.Cast<DataGridViewRow>().ToList();
+                var c = new AP_IN.RowCheckClosure.RowLookupClosure { Parent = new AP_IN.RowCheckClosure { Owner = l_form, RefNo = "IN-001" } };
+                // The grid's new row comes last and is never flagged.
+                bool[] Flags(Func<DataGridViewRow, bool> check) => l_rows.Select(check).ToArray();
+
+                // Orders as Permission_Save loads them; the invoice's own saved lines don't use up PR-001.
+                c.Table = Keyed(CustomModule.GetProcedure("AME_PRO_LOAD_ORDER", "P1", "AP-IN-PR-PI", "P2", "'PR-001','PO-001'", "P3", "IN-001", "P4", "USD").Tables[0], 6);
+                Assert.True(c.HasRequestRow(l_rows[0]));
+                Assert.Equal("The FOC purchase cannot bigger than FOC purchase request.\r\n- Available FOC for purchasing : 2 PCS\r\n- Actually FOC you were input : 3 PCS\r\nOperation not allowed!",
+                    Modal.Answer(() => Assert.True(c.IsRequestFocExceeded(l_rows[0]))).Single());
+                c.Table = Keyed(CustomModule.GetProcedure("AME_PRO_LOAD_ORDER", "P1", "AP-IN-PO-PI", "P2", "'PO-001'", "P3", "IN-001", "P4", "USD").Tables[0], 6);
+                l_rows[1].Cells["Item Id"].Value = "IT-A";
+                l_rows[1].Cells["Uom Id"].Value = "PCS";
+                Assert.Equal(new[] { false, true, false, false }, Flags(c.HasOrderRow));
+                Assert.Single(Modal.Answer(() => Assert.True(c.IsOrderQtyExceeded(l_rows[1]))));
+                Assert.False(c.IsOrderFocExceeded(l_rows[1]));
+
+                // Saved lines of the invoice, as the order quantity check reads them: 10 + 2 FOC on line 1.
+                c.Table = Keyed(CustomModule.GetTable("ame_ap_in_det T1", "COALESCE(T1.int_poline, 0) AS `int_poline`, COALESCE(T1.var_itemid, '') AS `var_itemid`, COALESCE(T1.var_locid, '') AS `var_locid`, COALESCE(T1.var_uomid, '') AS `var_uomid`, T1.dou_orderqty, T1.dou_orderfoc", "T1.int_line", new object[] { "var_id", "=", "IN-001" }), 4);
+                Assert.Equal(new[] { true, true, false, false }, Flags(c.HasReturnRow));
+                Assert.StartsWith("The quantity purchase cannot less than quantity returned.", Modal.Answer(() => Assert.True(c.IsQtyBelowReturned(l_rows[0]))).Single());
+                Assert.False(c.IsQtyBelowReturned(l_rows[1]) || c.IsFocBelowReturned(l_rows[0]) || c.IsFocBelowReturned(l_rows[1]));
+
+                c.Table = Keyed(CustomModule.GetTable("ame_mt_ite", "var_id, tin_lot"), 1);
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsFlaggedWithZeroAmount));
+                l_rows[2].Cells["Item Id"].Value = "IT-ZZ";
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsFirstKeyMissing));
+                c.Table = Keyed(CustomModule.GetTable("ame_mt_loc", "var_id"), 1);
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsThirdKeyMissing));
+                c.Table = Keyed(CustomModule.GetTable("ame_mt_cla", "var_id"), 1);
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsFourthKeyMissing));
+                c.Table = Keyed(CustomModule.GetTable("ame_mt_ite_uom", "var_id, var_uomid"), 2);
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsItemUnitMissing));
+                c.Table = Keyed(CustomModule.GetTable("ame_jc_job", "var_id", null, new object[] { "var_status", "<>", "Deleted" }), 1);
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsRefMissing));
+                l_rows[1].Cells["Item Id"].Value = "IT-B";
+                c.Table = Keyed(CustomModule.GetTable("ame_jc_job_2 T1", "T1.var_jobid, COALESCE(T1.int_taskid, ''), COALESCE(T1.int_planline, ''), COALESCE(T1.var_type, ''), COALESCE(T1.var_itemid, '')"), 3);
+                Assert.Equal(new[] { false, true, false, false }, Flags(c.IsRefItemMissing));
+
+                c.AddRefRow(l_rows[0]);
+                Assert.Equal(new object[] { 1, "IN-001", "IT-A", 22.5, "J001", 10, 1 }, l_form.Ds1.Tables[0].Rows[0].ItemArray.Take(7).ToArray());
+                var l_params = new AP_IN.ParamClosure { Gen = new SYS_GEN() };
+                l_params.AddParam("J001");
+                new AP_IN.ParamClosure(l_params).AddParam(10);
+                Assert.Equal(new object[] { "J001", 10 }, (List<object>)l_params.Gen.Param);
+            }
         }
     }
 }

@@ -35,16 +35,16 @@ namespace Lib1.Tests
             using (var l_form = Open("Purchase Inventory"))
             {
                 l_form.DGV.Rows.Add("IT-A", "", "", "STORE", "", "PCS");
-                l_form.DGV.Rows.Add("IT-B", "", "", "MAIN", "", "CAN");
+                l_form.DGV.Rows.Add("IT-L", "", "", "MAIN", "", "KG");
                 l_form.DGV.CurrentCell = l_form.DGV.Rows[0].Cells[2];
                 Assert.Equal(new[] { "STORE", "All Locations", "20", "132" }, new[] { l_form.T_LOC.Text, l_form.T_LOC_ALL.Text, l_form.T_QOH.Text, l_form.T_QOH_ALL.Text });
                 l_form.DGV.CurrentCell = l_form.DGV.Rows[1].Cells[2];
-                Assert.Equal(new[] { "MAIN", "2", "2" }, new[] { l_form.T_LOC.Text, l_form.T_QOH.Text, l_form.T_QOH_ALL.Text });
+                Assert.Equal(new[] { "MAIN", "50", "50" }, new[] { l_form.T_LOC.Text, l_form.T_QOH.Text, l_form.T_QOH_ALL.Text });
 
                 l_form.C_TYPE.Text = "Apply to GL Account";
                 l_form.DGV.Rows.Add("5000");
                 l_form.DGV.CurrentCell = l_form.DGV.Rows[0].Cells[1];
-                Assert.Equal("2", l_form.T_QOH.Text);
+                Assert.Equal("50", l_form.T_QOH.Text);
             }
         }
 
