@@ -7,10 +7,10 @@ namespace Lib1
     {
         internal ComboBox C_TYPE = new ComboBox();
         internal DataGridView DGV = new DataGridView();
-        internal Label T_LOC = new Label { AutoSize = true };
-        internal Label T_LOC_ALL = new Label { AutoSize = true };
-        internal Label T_QOH = new Label { AutoSize = true };
-        internal Label T_QOH_ALL = new Label { AutoSize = true };
+        internal Label T_LOC = new Label { AutoSize = true, Margin = new Padding(0, 7, 8, 0) };
+        internal Label T_LOC_ALL = new Label { AutoSize = true, Margin = new Padding(0, 7, 8, 0) };
+        internal Label T_QOH = new Label { AutoSize = true, Margin = new Padding(0, 7, 8, 0) };
+        internal Label T_QOH_ALL = new Label { AutoSize = true, Margin = new Padding(0, 7, 8, 0) };
         internal double P_DEC_AMT_FOR = 2;
 
         public AP_PR()
