@@ -49,6 +49,18 @@ namespace Lib1.Tests
         }
 
         [Fact]
+        public void Row_sums_round_halves_of_the_amounts_as_typed_away_from_zero()
+        {
+            using (var l_form = Open("Purchase Inventory"))
+            {
+                var l_sum = new AP_PR.RowSumState { Owner = l_form };
+                foreach (var l_amount in new[] { "10.005", "1.005", "0.125" })
+                    l_sum.AddColumn8(l_form.DGV.Rows[l_form.DGV.Rows.Add("", "", "", "", "", "", "", "", l_amount)]);
+                Assert.Equal(11.15, l_sum.Total, 10);
+            }
+        }
+
+        [Fact]
         public void Row_sums_round_each_cell_and_the_running_total_and_may_go_below_zero()
         {
             using (var l_form = Open("Purchase Inventory"))

@@ -95,7 +95,7 @@ namespace CustomClass
         /// <summary>The number rounded half away from zero, so 0.005 to 2 places is 0.01.</summary>
         public static double ToDouble(object value, int decimals)
         {
-            return Math.Round(SysCurNum(value), decimals, MidpointRounding.AwayFromZero);
+            return (double)Math.Round((decimal)SysCurNum(value), decimals, MidpointRounding.AwayFromZero);
         }
 
         public static bool ToBoolean(object value)
