@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.Windows.Forms;
 using CustomClass;
 using MySql.Data.MySqlClient;
@@ -53,6 +54,8 @@ namespace Lib1
             C_TYPE.SelectedIndexChanged += (s, e) => MyColumns();
             C_TYPE.SelectedIndex = 0;
             DGV.CellEnter += DGV_CellEnter;
+            DGV.CurrentCellChanged += DGV_CellEnter;
+            DGV.Scroll += DGV_CellEnter;
             DGV.CellEndEdit += (s, e) =>
             {
                 if (C_TYPE.Text == FormLayout.PurchaseInventory && e.ColumnIndex >= 6 && e.ColumnIndex <= 10)
@@ -68,7 +71,7 @@ namespace Lib1
             switch (C_TYPE.Text)
             {
                 case FormLayout.PurchaseInventory:
-                    FormLayout.Columns(DGV, FormLayout.InventoryColumns, new[] { "Order", "Order_Line", "Order_Ser", "Report", "Lot", "Lot Number", "Account Id", "Job No.", "Job Task No.", "Job Planning Line No.", "Job_Line", "Services", "Line_No", "Line_Amount_LC" });
+                    FormLayout.Columns(DGV, FormLayout.InventoryColumns, new[] { "Order", "Order_Line", "Order_Ser", "Report", "Lot", "Lot Number", "Account Id", "Job No.", "Job Task No.", "Job Planning Line No.", "Account Name", "Job_Line", "Services", "Line_No", "Line_Amount_LC" });
                     break;
                 case FormLayout.GlAccount:
                     FormLayout.Columns(DGV, FormLayout.GlColumns);
@@ -79,13 +82,14 @@ namespace Lib1
             }
         }
 
-        /// <summary>Stands BTN_GRID at the right edge of the entered cell, its Tag naming the cell's column.</summary>
-        private void DGV_CellEnter(object sender, DataGridViewCellEventArgs e)
+        /// <summary>Stands BTN_GRID at the right edge of the current cell, its Tag naming the cell's column; hidden while no cell is current or in view.</summary>
+        private void DGV_CellEnter(object sender, EventArgs e)
         {
-            var l_rect = DGV.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
-            BTN_GRID.Tag = DGV.Columns[e.ColumnIndex].Name;
+            var l_cell = DGV.CurrentCell;
+            var l_rect = l_cell == null ? Rectangle.Empty : DGV.GetCellDisplayRectangle(l_cell.ColumnIndex, l_cell.RowIndex, false);
+            BTN_GRID.Tag = l_cell?.OwningColumn.Name;
             BTN_GRID.SetBounds(l_rect.Right - BTN_GRID.Width, l_rect.Top, BTN_GRID.Width, l_rect.Height);
-            BTN_GRID.Visible = true;
+            BTN_GRID.Visible = l_rect.Width > 0;
             BTN_GRID.BringToFront();
         }
 

@@ -14,9 +14,13 @@ namespace Lib1
         // The Apply to GL Account layout: account 0, class 2, amount 4, discount 6, job 10, task 11, plan line 13.
         internal static readonly string[] GlColumns = { "Account Id", "Account Name", "Class Id", "Description", "Amount", "Disc %", "Discount", "Net Amount", "VAT", "WHT", "Job No.", "Job Task No.", "Job_Line", "Job Planning Line No." };
 
-        /// <summary>Rebuilds the grid's columns; VAT and WHT are check boxes.</summary>
+        /// <summary>Rebuilds the grid's columns from its first column; VAT and WHT are check boxes.</summary>
         internal static void Columns(DataGridView grid, params string[][] parts)
         {
+            // Back to the first column, then no current cell, so nothing of the old layout is painted.
+            if (grid.RowCount > 0)
+                grid.CurrentCell = grid[0, 0];
+            grid.CurrentCell = null;
             grid.Rows.Clear();
             grid.Columns.Clear();
             foreach (string[] l_part in parts)

@@ -28,7 +28,7 @@ namespace Start
             return 0;
         }
 
-        private static Form MyInvoice(AP_IN l_form)
+        internal static Form MyInvoice(AP_IN l_form)
         {
             var l_menu = new MenuStrip();
             foreach (var l_action in new[] { "Save:SAVE", "Post:POST", "Repost:REPOST", "Delete Post:DELETEPOST" })
@@ -36,7 +36,10 @@ namespace Start
                 string[] l_part = l_action.Split(':');
                 l_menu.Items.Add(l_part[0], null, (s, e) =>
                 {
-                    // The lines go to the check without the grid's new row, as they are saved.
+                    // The lines go to the check without the grid's new row, as they are saved. The new
+                    // row is left first: turned off and on while current, it takes the last line's place.
+                    if (l_form.DGV.CurrentRow?.IsNewRow == true)
+                        l_form.DGV.CurrentCell = null;
                     l_form.DGV.AllowUserToAddRows = false;
                     bool l_refused = l_form.Permission_Save(l_form.C_TYPE.Text.Trim(), l_part[1]);
                     l_form.DGV.AllowUserToAddRows = true;

@@ -16,11 +16,18 @@ namespace Lib1.Tests
         {
             using (var l_form = Invoice())
             {
+                Assert.False(l_form.BTN_GRID.Visible);
                 l_form.DGV.CurrentCell = l_form.DGV.Rows[0].Cells["Location Id"];
                 var l_rect = l_form.DGV.GetCellDisplayRectangle(3, 0, false);
                 Assert.Equal("Location Id", l_form.BTN_GRID.Tag);
                 Assert.Equal(l_rect.Right, l_form.BTN_GRID.Right);
                 Assert.Equal(l_rect.Top, l_form.BTN_GRID.Top);
+                // The grid scrolls right to Account Id and the button with it; a new type starts at column 0 with no button.
+                l_form.DGV.CurrentCell = l_form.DGV.Rows[0].Cells["Account Id"];
+                Assert.Equal(l_form.DGV.GetCellDisplayRectangle(21, 0, false).Right, l_form.BTN_GRID.Right);
+                l_form.C_TYPE.Text = "Apply to GL Account";
+                Assert.Equal((false, 100), (l_form.BTN_GRID.Visible, l_form.DGV.GetCellDisplayRectangle(0, 0, false).Width));
+                l_form.C_TYPE.Text = "Purchase Inventory";
 
                 l_form.DGV.CurrentCell = l_form.DGV.Rows[0].Cells["Item Id"];
                 l_form.DGV.BeginEdit(true);
@@ -73,8 +80,9 @@ namespace Lib1.Tests
                 Lookup(l_form, 0, "Job Task No.", Pick(10));
                 Lookup(l_form, 0, "Job Planning Line No.", Pick(1));
                 Lookup(l_form, 0, "Description", Type("Bolts for the new racks"));
-                Assert.Equal(new object[] { "STORE", "OPS", "J001", 10, 1, "Bolts for the new racks" },
-                    new[] { "Location Id", "Class Id", "Job No.", "Job Task No.", "Job Planning Line No.", "Description" }.Select(c => Cell(l_form, 0, c)).ToArray());
+                Lookup(l_form, 0, "Account Id", Pick("5100"));
+                Assert.Equal(new object[] { "STORE", "ADM", "J001", 10, 1, "Bolts for the new racks", "5100", "Freight" },
+                    new[] { "Location Id", "Class Id", "Job No.", "Job Task No.", "Job Planning Line No.", "Description", "Account Id", "Account Name" }.Select(c => Cell(l_form, 0, c)).ToArray());
                 Assert.Equal(new[] { "Lookup" }, Lookup(l_form, 0, "Location Id", Modal.Reply(DialogResult.Cancel)));
                 Assert.Equal("STORE", Cell(l_form, 0, "Location Id"));
 

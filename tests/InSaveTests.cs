@@ -63,6 +63,20 @@ namespace Lib1.Tests
         }
 
         [Fact]
+        public void The_start_programs_save_keeps_every_line_while_the_new_row_is_current()
+        {
+            using (var l_form = Invoice(GL))
+            {
+                Start.Program.MyInvoice(l_form);
+                Line(l_form);
+                Line(l_form, ("Account Id", "5100"));
+                l_form.DGV.CurrentCell = l_form.DGV.Rows[2].Cells[0];
+                Assert.Equal(new[] { "Save: all checks passed." }, Modal.Answer(() => l_form.MainMenuStrip.Items[0].PerformClick()));
+                Assert.Equal(new object[] { "5000", "5100", null }, l_form.DGV.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value).ToArray());
+            }
+        }
+
+        [Fact]
         public void Header_checks_refuse_with_their_message()
         {
             var l_cases = new (Action<AP_IN>, string)[]
