@@ -300,7 +300,7 @@ namespace Lib1
 
                     double by = dn.Tax_Bf_Disc
                         ? ToDouble(r.Cells[8].Value, amtFor)
-                        : ToDouble(ToDouble(r.Cells[8].Value, amtFor) - ToDouble(r.Cells[10].Value, amtFor), 2);
+                        : ToDouble(ToDouble(r.Cells[8].Value, amtFor) - ToDouble(r.Cells[10].Value, amtFor), amtFor);
 
                     double vatPercent, vatAmount, whtPercent, whtAmount;
                     if (by == 0d)

@@ -72,6 +72,7 @@ namespace Lib1
                   }
               }
 
+              f2.Dispose();
               f2 = null;
               break;
             }
@@ -91,6 +92,7 @@ namespace Lib1
                 }
               }
 
+              f2.Dispose();
               f2 = null;
               break;
             }
@@ -110,6 +112,7 @@ namespace Lib1
                 }
               }
 
+              f2.Dispose();
               f2 = null;
               break;
             }
@@ -120,6 +123,7 @@ namespace Lib1
               var f1 = new CustomClass.DESC(CustomClass.CustomModule.NullOK(r_current.Value).TrimEnd());
               if (f1.ShowDialog() == DialogResult.OK)
                 r_current.Value = f1.T_DESC.Text.TrimEnd();
+              f1.Dispose();
               break;
             }
 
@@ -146,6 +150,7 @@ namespace Lib1
                   }
               }
 
+              f2.Dispose();
               f2 = null;
               break;
             }
@@ -173,6 +178,7 @@ namespace Lib1
                   }
               }
 
+              f2.Dispose();
               f2 = null;
               break;
             }
@@ -195,6 +201,7 @@ namespace Lib1
                     {
                       var l_list = MyDefUomAndPrice(Conversions.ToString(r_cell.Cells["Item Id"].Value), Conversions.ToString(r_cell.Cells["Uom Id"].Value));
                       r_cell.Cells[7].Value = l_list[1];
+                      Calculate_Detail(7, r_cell.Index);
                     }
 
                     break;
@@ -206,6 +213,7 @@ namespace Lib1
                   }
               }
 
+              f2.Dispose();
               f2 = null;
               break;
             }
@@ -242,6 +250,7 @@ namespace Lib1
                   }
               }
 
+              f2.Dispose();
               f2 = null;
               break;
             }
@@ -285,6 +294,7 @@ namespace Lib1
                 }
               }
 
+              f2.Dispose();
               f2 = null;
               break;
             }
@@ -307,6 +317,7 @@ namespace Lib1
                 r_cell.Cells["Job No."].Value = r.Cells[0].Value;
               }
 
+              f1.Dispose();
               f1 = null;
               break;
             }
@@ -326,6 +337,7 @@ namespace Lib1
                 r_cell.Cells["Job Task No."].Value = r.Cells[0].Value;
               }
 
+              f1.Dispose();
               f1 = null;
               break;
             }
@@ -345,6 +357,7 @@ namespace Lib1
                 r_cell.Cells["Job Planning Line No."].Value = r.Cells[0].Value;
               }
 
+              f1.Dispose();
               f1 = null;
               break;
             }

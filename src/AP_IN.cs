@@ -345,9 +345,10 @@ namespace Lib1
                                 Interaction.MsgBox(TypeName[0], MsgBoxStyle.Exclamation, CustomModule.AppMsg);
                                 return true;
                             }
-                            // A message without a "0" flag is only a warning. The user may go on,
-                            // and the method returns true only when the answer is No.
-                            return Interaction.MsgBox(TypeName[0] + "Do you want to continue?", MsgBoxStyle.YesNo | MsgBoxStyle.Question, CustomModule.AppMsg) == MsgBoxResult.No;
+                            // A message without a "0" flag is only a warning. The user may go on:
+                            // No returns true, Yes goes on to the checks below.
+                            if (Interaction.MsgBox(TypeName[0] + "Do you want to continue?", MsgBoxStyle.YesNo | MsgBoxStyle.Question, CustomModule.AppMsg) == MsgBoxResult.No)
+                                return true;
                         }
 
                         if ((string.Equals(Action, "REPOST") || string.Equals(Action, "DELETEPOST")))

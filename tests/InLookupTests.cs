@@ -63,8 +63,9 @@ namespace Lib1.Tests
 
                 Lookup(l_form, 1, "Item Id", Pick("IT-A"));
                 Assert.Equal(new object[] { "OPS", "STORE", 2.5 }, new[] { "Class Id", "Location Id", "Price" }.Select(c => Cell(l_form, 1, c)).ToArray());
+                l_form.DGV.Rows[1].Cells["Quantity"].Value = 2;
                 Lookup(l_form, 1, "Uom Id", Pick("BOX"));
-                Assert.Equal(new object[] { "BOX", 240.0 }, new[] { "Uom Id", "Price" }.Select(c => Cell(l_form, 1, c)).ToArray());
+                Assert.Equal(new object[] { "BOX", 240.0, 480.0, 1920.0 }, new[] { "Uom Id", "Price", "Amount", "Line_Amount_LC" }.Select(c => Cell(l_form, 1, c)).ToArray());
             }
         }
 

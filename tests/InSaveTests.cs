@@ -153,6 +153,8 @@ namespace Lib1.Tests
             Assert.Equal((true, l_below), Check(PI, l_return, "POST").Item1_2());
             Assert.Equal((false, l_below + "Do you want to continue?"), Check(PI, l_return, "SAVE", Modal.Reply(DialogResult.Yes)).Item1_2());
             Assert.True(Check(PI, l_return, "SAVE", Modal.Reply(DialogResult.No)).Item1);
+            // Yes goes on to the open-period check.
+            Assert.Equal((true, l_below + "Do you want to continue?|The period is closed up to 2025-12-31."), Check(PI, f => { l_return(f); f.T_DOCDATE.Value = new DateTime(2025, 12, 1); }, "SAVE", Modal.Reply(DialogResult.Yes)).Item1_2());
 
             // IN-T7 received 10 IT-B at STORE, of which 8 are sold: a repost of 10 leaves 2, a delete post -8.
             CustomModule.InsertTable("ame_ic_stock", new object[] { "var_doctype", "AP-IN", "var_docid", "IN-T7", "var_itemid", "IT-B", "var_locid", "STORE", "var_uomid", "CAN", "var_lotnum", "", "dou_qty", 10 });
