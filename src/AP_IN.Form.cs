@@ -27,7 +27,7 @@ namespace Lib1
         // The stock staging rows Permission_Save writes before AME_FUN_ITEM_NEG reads them.
         internal MySqlDataAdapter[] Da1;
         internal DataSet Ds1;
-        internal int OkClickCount;
+        internal int RecordBy;
         internal double P_DEC_AMT_FOR = 2;
         internal int P_DEC_QTY_FUN = 2;
         internal int P_DEC_COST_FOR = 4;

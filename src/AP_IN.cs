@@ -19,38 +19,35 @@ namespace Lib1
         /// </summary>
         public bool Permission_Save(string Type, string Action)
         {
-            var typeCombo = C_TYPE;
             // Please select Biling Type.
-            if (CustomModule.InvalidComboBox(typeCombo, new[] { "Transaction Type" }))
+            if (CustomModule.InvalidComboBox(C_TYPE, new[] { "Transaction Type" }))
                 return true;
-            var vendorBox = T_VEN;
             // Please check Vendor.
-            if (Conversions.ToBoolean(CustomModule.InvalidTextBoxDatabase(vendorBox, new[] { "Vendor" }, "ame_mt_ven", "var_id", "var_id", "=", T_VEN.Text.Trim(), "AND", "tin_inactive", "=", 0)))
+            if (CustomModule.InvalidTextBoxDatabase(T_VEN, new[] { "Vendor" }, "ame_mt_ven", "var_id", "var_id", "=", T_VEN.Text.Trim(), "AND", "tin_inactive", "=", 0))
                 return true;
             // Please check Currency.
-            if (Conversions.ToBoolean(CustomModule.InvalidTextBoxDatabase(vendorBox, new[] { "Currency" }, "ame_mt_ven", "var_id", "var_id", "=", T_VEN.Text.Trim(), "AND", "var_cur", "=", T_CUR.Text.Trim())))
+            if (CustomModule.InvalidTextBoxDatabase(T_VEN, new[] { "Currency" }, "ame_mt_ven", "var_id", "var_id", "=", T_VEN.Text.Trim(), "AND", "var_cur", "=", T_CUR.Text.Trim()))
                 return true;
             // Please check Term. 
-            if (!string.Equals(T_TERM.Text.Trim(), "") && Conversions.ToBoolean(CustomModule.InvalidTextBoxDatabase(T_TERM, new[] { "Payment Term" }, "ame_mt_pmt_term", "var_id", "var_id", "=", T_TERM.Text.Trim(), "AND", "tin_inactive", "=", 0)))
+            if (!string.Equals(T_TERM.Text.Trim(), "") && CustomModule.InvalidTextBoxDatabase(T_TERM, new[] { "Payment Term" }, "ame_mt_pmt_term", "var_id", "var_id", "=", T_TERM.Text.Trim(), "AND", "tin_inactive", "=", 0))
                 return true;
             // Please check class.
-            if (CustomModule.SysClass(T_CLA.Text.Trim()) && Conversions.ToBoolean(CustomModule.InvalidTextBoxDatabase(T_CLA, new[] { "Class" }, "ame_mt_cla", "var_id", "var_id", "=", T_CLA.Text.Trim(), "AND", "tin_inactive", "=", 0)))
+            if (CustomModule.SysClass(T_CLA.Text.Trim()) && CustomModule.InvalidTextBoxDatabase(T_CLA, new[] { "Class" }, "ame_mt_cla", "var_id", "var_id", "=", T_CLA.Text.Trim(), "AND", "tin_inactive", "=", 0))
                 return true;
 
             // The employee is checked only when one is entered. The same applies to the term
             // above.
-            if (!string.Equals(T_EMP.Text.Trim(), "") && Conversions.ToBoolean(CustomModule.InvalidTextBoxDatabase(T_EMP, new[] { "Employee" }, "ame_mt_emp", "var_id", "var_id", "=", T_EMP.Text.Trim(), "AND", "tin_inactive", "=", 0)))
+            if (!string.Equals(T_EMP.Text.Trim(), "") && CustomModule.InvalidTextBoxDatabase(T_EMP, new[] { "Employee" }, "ame_mt_emp", "var_id", "var_id", "=", T_EMP.Text.Trim(), "AND", "tin_inactive", "=", 0))
                 return true;
 
             // Line item cannot be empty.
             if (CustomModule.InvalidLineNumber(DGV, CustomModule.MyOperator.Count))
                 return true;
 
-            var grid = DGV;
             // Commits any cell still being edited, so the checks read the values the user has just
             // typed.
-            grid.EndEdit();
-            grid.Select();
+            DGV.EndEdit();
+            DGV.Select();
 
             string strTypeName = C_TYPE.Text.Trim();
             if (string.Equals(strTypeName, "Purchase Inventory"))
@@ -334,20 +331,20 @@ namespace Lib1
                         Da1[0].Update(Ds1.Tables[0]);
 
 
-                        string strPlasp = Convert.ToString(CustomModule.GetFunction("AME_FUN_ITEM_NEG", "P1", "AP-IN", "P2", T_ID.Text.Trim(), "P3", string.Equals(Action, "SAVE") ? "PURCHASE_SAVE" : "PURCHASE_POST"));
-                        if (!string.Equals(strPlasp, ""))
+                        string strNegative = Convert.ToString(CustomModule.GetFunction("AME_FUN_ITEM_NEG", "P1", "AP-IN", "P2", T_ID.Text.Trim(), "P3", string.Equals(Action, "SAVE") ? "PURCHASE_SAVE" : "PURCHASE_POST"));
+                        if (!string.Equals(strNegative, ""))
                         {
-                            string[] TypeName = strPlasp.Split(';');
+                            string[] NegativePart = strNegative.Split(';');
                             // The function returns "message;flag". A flag of "0" is a hard stop,
                             // so no question is asked.
-                            if (string.Equals(TypeName[1], "0"))
+                            if (string.Equals(NegativePart[1], "0"))
                             {
-                                Interaction.MsgBox(TypeName[0], MsgBoxStyle.Exclamation, CustomModule.AppMsg);
+                                Interaction.MsgBox(NegativePart[0], MsgBoxStyle.Exclamation, CustomModule.AppMsg);
                                 return true;
                             }
                             // A message without a "0" flag is only a warning. The user may go on:
                             // No returns true, Yes goes on to the checks below.
-                            if (Interaction.MsgBox(TypeName[0] + "Do you want to continue?", MsgBoxStyle.YesNo | MsgBoxStyle.Question, CustomModule.AppMsg) == MsgBoxResult.No)
+                            if (Interaction.MsgBox(NegativePart[0] + "Do you want to continue?", MsgBoxStyle.YesNo | MsgBoxStyle.Question, CustomModule.AppMsg) == MsgBoxResult.No)
                                 return true;
                         }
 
@@ -399,7 +396,7 @@ namespace Lib1
                                 dr["var_empid"] = CustomModule.NullCheckString(CustomModule.GetTable("ame_ap_in", "var_empid", null, new object[] { "var_id", "=", T_ID.Text.Trim() }).AsEnumerable().Select(X => X[0]).FirstOrDefault(), "");
                                 dr["var_venid"] = CustomModule.NullCheckString(CustomModule.GetTable("ame_ap_in", "var_venid", null, new object[] { "var_id", "=", T_ID.Text.Trim() }).AsEnumerable().Select(X => X[0]).FirstOrDefault(), "");
                                 dr["var_curcode"] = CustomModule.NullCheckString(CustomModule.GetTable("ame_ap_in", "var_cur", null, new object[] { "var_id", "=", T_ID.Text.Trim() }).AsEnumerable().Select(X => X[0]).FirstOrDefault(), "");
-                                dr["var_recordby"] = OkClickCount;
+                                dr["var_recordby"] = RecordBy;
                                 dr["dat_recordtime"] = DateTime.Now;
                                 dr["var_comp_prefix"] = CustomModule.System_CompPrefix;
                                 dr["var_costtype"] = "AP-Actual";
