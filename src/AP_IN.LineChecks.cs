@@ -50,7 +50,7 @@ namespace Lib1
 
 		private void AddRowToGrid(DataRow r)
 		{
-			((DataGridView)this.DGV).Rows.Add(r.ItemArray);
+			this.DGV.Rows.Add(r.ItemArray);
 		}
 
 		private static bool IsDataRowD(DataGridViewRow r)
@@ -388,14 +388,14 @@ namespace Lib1
 					});
 				}
 
-				public bool IsFirstKeyMissing(DataGridViewRow r)
+				public bool IsItemMissing(DataGridViewRow r)
 				{
 					// Only the value in cell 0 is used as the key, so Table must have a
 					// single-column primary key.
 					return !r.IsNewRow & Information.IsNothing(this.Table.Rows.Find(RuntimeHelpers.GetObjectValue(r.Cells[0].Value)));
 				}
 
-				public bool IsFlaggedWithZeroAmount(DataGridViewRow r)
+				public bool IsLotMissing(DataGridViewRow r)
 				{
 					if (!r.IsNewRow)
 					{
@@ -407,12 +407,12 @@ namespace Lib1
 					return false;
 				}
 
-				public bool IsThirdKeyMissing(DataGridViewRow r)
+				public bool IsLocationMissing(DataGridViewRow r)
 				{
 					return !r.IsNewRow & Information.IsNothing(this.Table.Rows.Find(RuntimeHelpers.GetObjectValue(r.Cells[3].Value)));
 				}
 
-				public bool IsFourthKeyMissing(DataGridViewRow r)
+				public bool IsClassMissing(DataGridViewRow r)
 				{
 					return !r.IsNewRow & Information.IsNothing(this.Table.Rows.Find(RuntimeHelpers.GetObjectValue(r.Cells[4].Value)));
 				}

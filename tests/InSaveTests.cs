@@ -203,13 +203,13 @@ namespace Lib1.Tests
                 Assert.False(c.IsQtyBelowReturned(l_rows[1]) || c.IsFocBelowReturned(l_rows[0]) || c.IsFocBelowReturned(l_rows[1]));
 
                 c.Table = Keyed(CustomModule.GetTable("ame_mt_ite", "var_id, tin_lot"), 1);
-                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsFlaggedWithZeroAmount));
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsLotMissing));
                 l_rows[2].Cells["Item Id"].Value = "IT-ZZ";
-                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsFirstKeyMissing));
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsItemMissing));
                 c.Table = Keyed(CustomModule.GetTable("ame_mt_loc", "var_id"), 1);
-                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsThirdKeyMissing));
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsLocationMissing));
                 c.Table = Keyed(CustomModule.GetTable("ame_mt_cla", "var_id"), 1);
-                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsFourthKeyMissing));
+                Assert.Equal(new[] { false, false, true, false }, Flags(c.IsClassMissing));
                 c.Table = Keyed(CustomModule.GetTable("ame_mt_ite_uom", "var_id, var_uomid"), 2);
                 Assert.Equal(new[] { false, false, true, false }, Flags(c.IsItemUnitMissing));
                 c.Table = Keyed(CustomModule.GetTable("ame_jc_job", "var_id", null, new object[] { "var_status", "<>", "Deleted" }), 1);
