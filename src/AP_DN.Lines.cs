@@ -16,68 +16,57 @@ namespace Lib1
     {
         private void AddGridRow(DataRow r)
         {
-            var p0 = r.ItemArray;
-            DGV.Rows.Add(p0);
+            DGV.Rows.Add(r.ItemArray);
         }
 
         private static bool IsNotNewRow(DataGridViewRow r)
         {
-            var ret = !r.IsNewRow;
-            return ret;
+            return !r.IsNewRow;
         }
 
         private static bool IsNotNewRow2(DataGridViewRow r)
         {
-            var ret = !r.IsNewRow;
-            return ret;
+            return !r.IsNewRow;
         }
 
         private static bool IsNotNewRow3(DataGridViewRow r)
         {
-            var ret = !r.IsNewRow;
-            return ret;
+            return !r.IsNewRow;
         }
 
         private static bool IsVatRow(DataGridViewRow r)
         {
-            var ret = Conversions.ToBoolean(Operators.AndObject(!r.IsNewRow, Operators.CompareObjectEqual(r.Cells["VAT"].Value, true, false)));
-            return ret;
+            return Conversions.ToBoolean(Operators.AndObject(!r.IsNewRow, Operators.CompareObjectEqual(r.Cells["VAT"].Value, true, false)));
         }
 
         private static bool IsWhtRow(DataGridViewRow r)
         {
-            var ret = Conversions.ToBoolean(Operators.AndObject(!r.IsNewRow, Operators.CompareObjectEqual(r.Cells["WHT"].Value, true, false)));
-            return ret;
+            return Conversions.ToBoolean(Operators.AndObject(!r.IsNewRow, Operators.CompareObjectEqual(r.Cells["WHT"].Value, true, false)));
         }
 
         private static bool IsNotNewRow4(DataGridViewRow r)
         {
-            var ret = !r.IsNewRow;
-            return ret;
+            return !r.IsNewRow;
         }
 
         private static object FirstCellValue(DataGridViewRow r)
         {
-            var ret = r.Cells[0].Value;
-            return ret;
+            return r.Cells[0].Value;
         }
 
         private static bool IsNotNewRow5(DataGridViewRow r)
         {
-            var ret = !r.IsNewRow;
-            return ret;
+            return !r.IsNewRow;
         }
 
         private static bool IsVatRow2(DataGridViewRow r)
         {
-            var ret = Conversions.ToBoolean(Operators.AndObject(!r.IsNewRow, Operators.CompareObjectEqual(r.Cells["VAT"].Value, true, false)));
-            return ret;
+            return Conversions.ToBoolean(Operators.AndObject(!r.IsNewRow, Operators.CompareObjectEqual(r.Cells["VAT"].Value, true, false)));
         }
 
         private static bool IsWhtRow2(DataGridViewRow r)
         {
-            var ret = Conversions.ToBoolean(Operators.AndObject(!r.IsNewRow, Operators.CompareObjectEqual(r.Cells["WHT"].Value, true, false)));
-            return ret;
+            return Conversions.ToBoolean(Operators.AndObject(!r.IsNewRow, Operators.CompareObjectEqual(r.Cells["WHT"].Value, true, false)));
         }
 
         internal class LookupValidator
@@ -100,8 +89,7 @@ namespace Lib1
 
             public bool NotFoundByCell4(DataGridViewRow r)
             {
-                var ret = !r.IsNewRow & (Lookup.Rows.Find(r.Cells[4].Value) == null);
-                return ret;
+                return !r.IsNewRow & (Lookup.Rows.Find(r.Cells[4].Value) == null);
             }
 
             public bool NotFoundByCells0And5(DataGridViewRow r)
@@ -134,14 +122,12 @@ namespace Lib1
 
             public bool NotFoundByCell0(DataGridViewRow r)
             {
-                var ret = !r.IsNewRow & (Lookup.Rows.Find(r.Cells[0].Value) == null);
-                return ret;
+                return !r.IsNewRow & (Lookup.Rows.Find(r.Cells[0].Value) == null);
             }
 
             public bool NotFoundByCell3(DataGridViewRow r)
             {
-                var ret = !r.IsNewRow & (Lookup.Rows.Find(r.Cells[3].Value) == null);
-                return ret;
+                return !r.IsNewRow & (Lookup.Rows.Find(r.Cells[3].Value) == null);
             }
 
             internal class ChildValidator
@@ -205,14 +191,12 @@ namespace Lib1
 
             public bool NotFoundByCell0(DataGridViewRow r)
             {
-                var ret = !r.IsNewRow & (Lookup.Rows.Find(r.Cells[0].Value) == null);
-                return ret;
+                return !r.IsNewRow & (Lookup.Rows.Find(r.Cells[0].Value) == null);
             }
 
             public bool NotFoundByCell2(DataGridViewRow r)
             {
-                var ret = !r.IsNewRow & (Lookup.Rows.Find(r.Cells[2].Value) == null);
-                return ret;
+                return !r.IsNewRow & (Lookup.Rows.Find(r.Cells[2].Value) == null);
             }
 
             public bool NotFoundByCell10(DataGridViewRow r)
