@@ -1,6 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.Runtime.CompilerServices;
+using CustomClass;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
@@ -17,7 +16,6 @@ namespace Lib1
         {
             public double Total;
             public AP_PR Owner;
-            [DebuggerNonUserCode]
             public RowSumState()
             {
             }
@@ -26,7 +24,6 @@ namespace Lib1
             /// Copies Owner and Total from another state. A null source leaves a fresh zero total
             /// with no owner.
             /// </summary>
-            [DebuggerNonUserCode]
             public RowSumState(AP_PR.RowSumState other)
             {
                 if (other != null)
@@ -36,36 +33,32 @@ namespace Lib1
                 }
             }
 
-            [SpecialName]
             public void AddColumn8(DataGridViewRow r)
             {
                 // Both the cell value and the running sum are rounded to P_DEC_AMT_FOR places, so
                 // each row is rounded before it is added and the total is rounded again after each
                 // step. For example, with 2 places, 0.005 + 0.004 becomes 0.01 + 0 = 0.01.
-                Total = checked(CustomClass.CustomModule.ToDouble((object)(Total + CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[8].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR))), (int)Math.Round(Owner.P_DEC_AMT_FOR)));
+                Total = CustomModule.ToDouble(Total + CustomModule.ToDouble(r.Cells[8].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)), (int)Math.Round(Owner.P_DEC_AMT_FOR));
             }
 
-            [SpecialName]
             public void AddColumn8LessColumn10(DataGridViewRow r)
             {
                 // This adds the net amount, column 8 minus column 10, with each cell rounded on
                 // its own first. A row whose deduction is larger than its amount lowers the total,
                 // so the total can go below zero.
-                Total = checked(CustomClass.CustomModule.ToDouble((object)(Total + CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[8].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR)) - CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[10].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR))), (int)Math.Round(Owner.P_DEC_AMT_FOR)));
+                Total = CustomModule.ToDouble(Total + CustomModule.ToDouble(r.Cells[8].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)) - CustomModule.ToDouble(r.Cells[10].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)), (int)Math.Round(Owner.P_DEC_AMT_FOR));
             }
 
-            [SpecialName]
             public void AddColumn4(DataGridViewRow r)
             {
-                Total = checked(CustomClass.CustomModule.ToDouble((object)(Total + CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[4].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR))), (int)Math.Round(Owner.P_DEC_AMT_FOR)));
+                Total = CustomModule.ToDouble(Total + CustomModule.ToDouble(r.Cells[4].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)), (int)Math.Round(Owner.P_DEC_AMT_FOR));
             }
 
-            [SpecialName]
             public void AddColumn4LessColumn6(DataGridViewRow r)
             {
                 // This is the column 4 / column 6 counterpart of the net sum, rounded in the same
                 // way.
-                Total = checked(CustomClass.CustomModule.ToDouble((object)(Total + CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[4].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR)) - CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[6].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR))), (int)Math.Round(Owner.P_DEC_AMT_FOR)));
+                Total = CustomModule.ToDouble(Total + CustomModule.ToDouble(r.Cells[4].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)) - CustomModule.ToDouble(r.Cells[6].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)), (int)Math.Round(Owner.P_DEC_AMT_FOR));
             }
         }
 
@@ -77,12 +70,10 @@ namespace Lib1
         {
             public double Total;
             public AP_PR Owner;
-            [DebuggerNonUserCode]
             public RowSumState2()
             {
             }
 
-            [DebuggerNonUserCode]
             public RowSumState2(AP_PR.RowSumState2 other)
             {
                 if (other != null)
@@ -92,28 +83,24 @@ namespace Lib1
                 }
             }
 
-            [SpecialName]
             public void AddColumn8(DataGridViewRow r)
             {
-                Total = checked(CustomClass.CustomModule.ToDouble((object)(Total + CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[8].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR))), (int)Math.Round(Owner.P_DEC_AMT_FOR)));
+                Total = CustomModule.ToDouble(Total + CustomModule.ToDouble(r.Cells[8].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)), (int)Math.Round(Owner.P_DEC_AMT_FOR));
             }
 
-            [SpecialName]
             public void AddColumn8LessColumn10(DataGridViewRow r)
             {
-                Total = checked(CustomClass.CustomModule.ToDouble((object)(Total + CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[8].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR)) - CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[10].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR))), (int)Math.Round(Owner.P_DEC_AMT_FOR)));
+                Total = CustomModule.ToDouble(Total + CustomModule.ToDouble(r.Cells[8].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)) - CustomModule.ToDouble(r.Cells[10].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)), (int)Math.Round(Owner.P_DEC_AMT_FOR));
             }
 
-            [SpecialName]
             public void AddColumn4(DataGridViewRow r)
             {
-                Total = checked(CustomClass.CustomModule.ToDouble((object)(Total + CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[4].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR))), (int)Math.Round(Owner.P_DEC_AMT_FOR)));
+                Total = CustomModule.ToDouble(Total + CustomModule.ToDouble(r.Cells[4].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)), (int)Math.Round(Owner.P_DEC_AMT_FOR));
             }
 
-            [SpecialName]
             public void AddColumn4LessColumn6(DataGridViewRow r)
             {
-                Total = checked(CustomClass.CustomModule.ToDouble((object)(Total + CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[4].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR)) - CustomClass.CustomModule.ToDouble(RuntimeHelpers.GetObjectValue(r.Cells[6].Value), (int)Math.Round(Owner.P_DEC_AMT_FOR))), (int)Math.Round(Owner.P_DEC_AMT_FOR)));
+                Total = CustomModule.ToDouble(Total + CustomModule.ToDouble(r.Cells[4].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)) - CustomModule.ToDouble(r.Cells[6].Value, (int)Math.Round(Owner.P_DEC_AMT_FOR)), (int)Math.Round(Owner.P_DEC_AMT_FOR));
             }
         }
 
