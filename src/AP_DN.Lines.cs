@@ -1,13 +1,9 @@
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System;
-using System.CodeDom.Compiler;
 using System.Data;
-using System.Diagnostics;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using System.Data.OleDb;
 using CustomClass;
 using static CustomClass.CustomModule;
 namespace Lib1
@@ -73,12 +69,10 @@ namespace Lib1
         {
             public DataTable Lookup;
 
-            [DebuggerNonUserCode()]
             public LookupValidator()
             {
             }
 
-            [DebuggerNonUserCode()]
             public LookupValidator(LookupValidator other)
             {
                 if (other is object)
@@ -135,12 +129,10 @@ namespace Lib1
                 public DataTable Lookup;
                 public LookupValidator Parent;
 
-                [DebuggerNonUserCode()]
                 public ChildValidator()
                 {
                 }
 
-                [DebuggerNonUserCode()]
                 public ChildValidator(ChildValidator other)
                 {
                     if (other is object)
@@ -175,12 +167,10 @@ namespace Lib1
         {
             public DataTable Lookup;
 
-            [DebuggerNonUserCode()]
             public AccountValidator()
             {
             }
 
-            [DebuggerNonUserCode()]
             public AccountValidator(AccountValidator other)
             {
                 if (other is object)
@@ -234,7 +224,6 @@ namespace Lib1
             public double WhtBalanceFun;
             public AP_DN DebitNote;
 
-            [DebuggerNonUserCode()]
             public PostingContext(PostingContext other)
             {
                 if (other is object)
@@ -252,7 +241,6 @@ namespace Lib1
                 }
             }
 
-            [DebuggerNonUserCode()]
             public PostingContext()
             {
             }
@@ -262,12 +250,10 @@ namespace Lib1
                 public int LineCounter;
                 public PostingContext Context;
 
-                [DebuggerNonUserCode()]
                 public InventoryLineWriter()
                 {
                 }
 
-                [DebuggerNonUserCode()]
                 public InventoryLineWriter(InventoryLineWriter other)
                 {
                     if (other is object)
@@ -396,12 +382,10 @@ namespace Lib1
                 public int LineCounter;
                 public PostingContext Context;
 
-                [DebuggerNonUserCode()]
                 public LineCounterClosure()
                 {
                 }
 
-                [DebuggerNonUserCode()]
                 public LineCounterClosure(LineCounterClosure other)
                 {
                     if (other is object)
