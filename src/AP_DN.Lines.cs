@@ -268,12 +268,12 @@ namespace Lib1
                     int amtFor = (int)Math.Round(dn.P_DEC_AMT_FOR);
                     int amtFun = (int)Math.Round(dn.P_DEC_AMT_FUN);
 
-                    double by = dn.Tax_Bf_Disc
+                    double taxBase = dn.Tax_Bf_Disc
                         ? ToDouble(r.Cells[8].Value, amtFor)
                         : ToDouble(ToDouble(r.Cells[8].Value, amtFor) - ToDouble(r.Cells[10].Value, amtFor), amtFor);
 
                     double vatPercent, vatAmount, whtPercent, whtAmount;
-                    if (by == 0d)
+                    if (taxBase == 0d)
                     {
                         vatPercent = 0d;
                         vatAmount = 0d;
@@ -286,13 +286,13 @@ namespace Lib1
                         {
                             if (r.Index == Context.LastVatRow.Index)
                             {
-                                vatPercent = ToDouble(Context.VatBalance * 100d / by, CustomModule.P_DEC_PER_SYS);
+                                vatPercent = ToDouble(Context.VatBalance * 100d / taxBase, CustomModule.P_DEC_PER_SYS);
                                 vatAmount = Context.VatBalance;
                             }
                             else
                             {
                                 vatPercent = ToDouble(dn.TXT_HIDE[1].Text.Trim(), CustomModule.P_DEC_PER_SYS);
-                                vatAmount = ToDouble(vatPercent / 100d * by, amtFor);
+                                vatAmount = ToDouble(vatPercent / 100d * taxBase, amtFor);
                                 Context.VatBalance = ToDouble(Context.VatBalance - vatAmount, amtFor);
                             }
                         }
@@ -306,13 +306,13 @@ namespace Lib1
                         {
                             if (r.Index == Context.LastWhtRow.Index)
                             {
-                                whtPercent = ToDouble(Context.WhtBalance * 100d / by, CustomModule.P_DEC_PER_SYS);
+                                whtPercent = ToDouble(Context.WhtBalance * 100d / taxBase, CustomModule.P_DEC_PER_SYS);
                                 whtAmount = Context.WhtBalance;
                             }
                             else
                             {
                                 whtPercent = ToDouble(dn.TXT_HIDE[2].Text.Trim(), CustomModule.P_DEC_PER_SYS);
-                                whtAmount = ToDouble(whtPercent / 100d * by, amtFor);
+                                whtAmount = ToDouble(whtPercent / 100d * taxBase, amtFor);
                                 Context.WhtBalance = ToDouble(Context.WhtBalance - whtAmount, amtFor);
                             }
                         }
