@@ -33,11 +33,11 @@ namespace Lib1
                     if (Operators.CompareString(C_TYPE.Text.Trim(), "Purchase Inventory", false) == 0)
                     {
                       var l_list = MyDefUomAndPrice(Conversions.ToString(r_cell.Cells["Item Id"].Value), "");
-                      var r1 = l_list[0] as DataRow;
-                      r_cell.Cells["Description"].Value = r1["DEF_DESC"];
-                      r_cell.Cells["Uom Id"].Value = r1["DEF_UOM"];
-                      r_cell.Cells["VAT"].Value = r1["DEF_VAT"];
-                      r_cell.Cells["WHT"].Value = r1["DEF_WHT"];
+                      var r_def = l_list[0] as DataRow;
+                      r_cell.Cells["Description"].Value = r_def["DEF_DESC"];
+                      r_cell.Cells["Uom Id"].Value = r_def["DEF_UOM"];
+                      r_cell.Cells["VAT"].Value = r_def["DEF_VAT"];
+                      r_cell.Cells["WHT"].Value = r_def["DEF_WHT"];
                       r_cell.Cells[7].Value = l_list[1];
                       Calculate_Detail(7, r_cell.Index);
                     }
@@ -59,9 +59,9 @@ namespace Lib1
 
                     if (Operators.CompareString(C_TYPE.Text.Trim(), "Additional Costing", false) == 0)
                     {
-                      var l0 = BatchLoc(Conversions.ToString(r.Cells[0].Value));
-                      r_cell.Cells["Batch No"].Value = l0[0];
-                      r_cell.Cells["Location Id"].Value = l0[1];
+                      var l_batch = BatchLoc(Conversions.ToString(r.Cells[0].Value));
+                      r_cell.Cells["Batch No"].Value = l_batch[0];
+                      r_cell.Cells["Location Id"].Value = l_batch[1];
                     }
                     break;
                   }
