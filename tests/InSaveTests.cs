@@ -11,8 +11,8 @@ namespace Lib1.Tests
 {
     internal static class CheckResult
     {
-        public static (bool, string) Item1_2(this (bool, string, string) result) => (result.Item1, result.Item2);
-        public static (bool, string) Item1_3(this (bool, string, string) result) => (result.Item1, result.Item3);
+        public static (bool, string) RefusedAndTexts(this (bool, string, string) result) => (result.Item1, result.Item2);
+        public static (bool, string) RefusedAndCell(this (bool, string, string) result) => (result.Item1, result.Item3);
     }
 
     public class InSaveTests
@@ -55,7 +55,7 @@ namespace Lib1.Tests
             {
                 Line(l_form);
                 Line(l_form, ("Item Id", "IT-B"), ("Location Id", "STORE"), ("Uom Id", "CAN"), ("Job No.", "J001"), ("Job Task No.", "10"), ("Job Planning Line No.", "1"), ("Line_No", 2));
-                Assert.Equal((false, ""), Check(l_form, "SAVE").Item1_2());
+                Assert.Equal((false, ""), Check(l_form, "SAVE").RefusedAndTexts());
                 Assert.False(Check(l_form, "POST").Item1);
             }
             Assert.Equal(0, CustomModule.GetTable("ame_sys_tem_stock", "int_line").Rows.Count);
@@ -91,7 +91,7 @@ namespace Lib1.Tests
                 (f => { Line(f); f.T_DOCDATE.Value = new DateTime(2025, 12, 31); }, "The period is closed up to 2025-12-31."),
             };
             foreach (var (l_setup, l_message) in l_cases)
-                Assert.Equal((true, l_message), Check(PI, l_setup).Item1_2());
+                Assert.Equal((true, l_message), Check(PI, l_setup).RefusedAndTexts());
         }
 
         [Fact]
@@ -132,11 +132,11 @@ namespace Lib1.Tests
             CustomModule.UpdateTable("ame_sys_config", new object[] { "var_id", "=", "RECEIVE" }, new object[] { "var_name", "FALSE" });
             try
             {
-                Assert.Equal((true, "Order"), Check(PI, f => Line(f)).Item1_3());
-                Assert.Equal((true, "Item Id"), Check(PI, f => Line(f, ("Order", "PR-001"), ("Order_Line", "1"), ("Location Id", "STORE"))).Item1_3());
+                Assert.Equal((true, "Order"), Check(PI, f => Line(f)).RefusedAndCell());
+                Assert.Equal((true, "Item Id"), Check(PI, f => Line(f, ("Order", "PR-001"), ("Order_Line", "1"), ("Location Id", "STORE"))).RefusedAndCell());
                 Assert.False(Check(PI, f => Line(f, ("Order", "PR-001"), ("Order_Line", "1"))).Item1);
                 // Lines with a Report are matched against the purchase orders instead.
-                Assert.Equal((true, "Order"), Check(PI, f => Line(f, ("Order", "PR-001"), ("Order_Line", "1"), ("Report", "R1"))).Item1_3());
+                Assert.Equal((true, "Order"), Check(PI, f => Line(f, ("Order", "PR-001"), ("Order_Line", "1"), ("Report", "R1"))).RefusedAndCell());
                 Assert.False(Check(PI, f => Line(f, ("Order", "PO-001"), ("Order_Line", "1"), ("Report", "R1"))).Item1);
             }
             finally
@@ -150,18 +150,18 @@ namespace Lib1.Tests
         {
             const string l_below = "The stock goes below zero:\r\nIT-B at MAIN: -3 CAN\r\n";
             Action<AP_IN> l_return = f => Line(f, ("Item Id", "IT-B"), ("Uom Id", "CAN"), ("Quantity", -5), ("FOC_Quantity", 0));
-            Assert.Equal((true, l_below), Check(PI, l_return, "POST").Item1_2());
-            Assert.Equal((false, l_below + "Do you want to continue?"), Check(PI, l_return, "SAVE", Modal.Reply(DialogResult.Yes)).Item1_2());
+            Assert.Equal((true, l_below), Check(PI, l_return, "POST").RefusedAndTexts());
+            Assert.Equal((false, l_below + "Do you want to continue?"), Check(PI, l_return, "SAVE", Modal.Reply(DialogResult.Yes)).RefusedAndTexts());
             Assert.True(Check(PI, l_return, "SAVE", Modal.Reply(DialogResult.No)).Item1);
             // Yes goes on to the open-period check.
-            Assert.Equal((true, l_below + "Do you want to continue?|The period is closed up to 2025-12-31."), Check(PI, f => { l_return(f); f.T_DOCDATE.Value = new DateTime(2025, 12, 1); }, "SAVE", Modal.Reply(DialogResult.Yes)).Item1_2());
+            Assert.Equal((true, l_below + "Do you want to continue?|The period is closed up to 2025-12-31."), Check(PI, f => { l_return(f); f.T_DOCDATE.Value = new DateTime(2025, 12, 1); }, "SAVE", Modal.Reply(DialogResult.Yes)).RefusedAndTexts());
 
             // IN-T7 received 10 IT-B at STORE, of which 8 are sold: a repost of 10 leaves 2, a delete post -8.
             CustomModule.InsertTable("ame_ic_stock", new object[] { "var_doctype", "AP-IN", "var_docid", "IN-T7", "var_itemid", "IT-B", "var_locid", "STORE", "var_uomid", "CAN", "var_lotnum", "", "dou_qty", 10 });
             CustomModule.InsertTable("ame_ic_stock", new object[] { "var_doctype", "SALE", "var_docid", "SO-T7", "var_itemid", "IT-B", "var_locid", "STORE", "var_uomid", "CAN", "var_lotnum", "", "dou_qty", -8 });
             Action<AP_IN> l_received = f => { f.T_ID.Text = "IN-T7"; Line(f, ("Item Id", "IT-B"), ("Location Id", "STORE"), ("Uom Id", "CAN"), ("Quantity", 10), ("FOC_Quantity", 0), ("Line_Amount_LC", 120)); };
-            Assert.Equal((false, ""), Check(PI, l_received, "REPOST").Item1_2());
-            Assert.Equal((true, "The stock goes below zero:\r\nIT-B at STORE: -8 CAN\r\n"), Check(PI, l_received, "DELETEPOST").Item1_2());
+            Assert.Equal((false, ""), Check(PI, l_received, "REPOST").RefusedAndTexts());
+            Assert.Equal((true, "The stock goes below zero:\r\nIT-B at STORE: -8 CAN\r\n"), Check(PI, l_received, "DELETEPOST").RefusedAndTexts());
             Assert.Equal(0, CustomModule.GetTable("ame_sys_tem_ap_in", "int_id").Rows.Count);
         }
     

@@ -34,7 +34,7 @@ namespace CustomClass
         /// <summary>The host sets it; by default it is the "AP" connection string of the program's config.</summary>
         public static string ConnectionString = ConfigurationManager.ConnectionStrings["AP"]?.ConnectionString;
 
-        private static readonly Dictionary<MSG_KEY, string> l_messages = new Dictionary<MSG_KEY, string>
+        private static readonly Dictionary<MSG_KEY, string> Messages = new Dictionary<MSG_KEY, string>
         {
             { MSG_KEY.Enter_Valid, "{0} does not exist." },
             { MSG_KEY.Account_Permission, "Please check all job postings have an account number" },
@@ -46,7 +46,7 @@ namespace CustomClass
             { MSG_KEY.Period_Closed, "The period is closed up to {0}." },
         };
 
-        private static Icon l_icon;
+        private static Icon AppIcon;
 
         // Settings are rows of ame_sys_config: var_id is the name, var_name the value.
         private static string Config(string l_id)
@@ -222,7 +222,7 @@ namespace CustomClass
 
         public static void Loading_Message(MSG_TYPE type, MSG_KEY key, params string[] args)
         {
-            MessageBox.Show(string.Format(l_messages[key], args), AppMsg, MessageBoxButtons.OK, type == MSG_TYPE.Error ? MessageBoxIcon.Error : MessageBoxIcon.Exclamation);
+            MessageBox.Show(string.Format(Messages[key], args), AppMsg, MessageBoxButtons.OK, type == MSG_TYPE.Error ? MessageBoxIcon.Error : MessageBoxIcon.Exclamation);
         }
 
         // Shows the message, puts the focus on the control and answers true.
@@ -302,7 +302,7 @@ namespace CustomClass
         /// <summary>Gives the form the module's icon: a blank placeholder, as the art is missing.</summary>
         public static void MyIcon(Form form)
         {
-            form.Icon = l_icon ?? (l_icon = Icon.FromHandle(new Bitmap(16, 16).GetHicon()));
+            form.Icon = AppIcon ?? (AppIcon = Icon.FromHandle(new Bitmap(16, 16).GetHicon()));
         }
     }
 }
